@@ -23,7 +23,7 @@ namespace Evvovik.Logging
 			if (categoryName.StartsWith(WellKnownLoggingSources.EntityFramework, StringComparison.OrdinalIgnoreCase))
 				logger = new LoggerProxy(logger, LogLevel.Trace, isEntityFramework: true);
 			else if (_options.NonEvvovikMaxLogLevel != null && !categoryName.StartsWith(WellKnownLoggingSources.Evvovik, StringComparison.OrdinalIgnoreCase))
-				logger = new LoggerProxy(logger, _options.NonEvvovikMaxLogLevel.Value, isEntityFramework: true);
+				logger = new LoggerProxy(logger, _options.NonEvvovikMaxLogLevel.Value, isEntityFramework: false);
 			return logger;
 		}
 

@@ -1,0 +1,9 @@
+namespace Evvovik.Net
+{
+    /// <summary>
+    /// Creates sockets.
+    /// </summary>
+    public interface ISocketFactory
+    {
+    }
+}

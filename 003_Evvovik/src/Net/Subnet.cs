@@ -1,0 +1,9 @@
+namespace Evvovik.Net
+{
+    /// <summary>
+    /// Subnet calculations for the local network.
+    /// </summary>
+    public class Subnet : ISubnet
+    {
+    }
+}

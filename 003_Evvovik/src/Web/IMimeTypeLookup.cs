@@ -1,0 +1,9 @@
+namespace Evvovik.Web
+{
+    /// <summary>
+    /// Looks up MIME types.
+    /// </summary>
+    public interface IMimeTypeLookup
+    {
+    }
+}
