@@ -1,0 +1,8 @@
+// Stand-in for CefSharp (not served; Chromium is a renderer): shaped as CefSharp's public API, with the members this program uses.
+namespace CefSharp
+{
+    public class BindingOptions
+    {
+        public bool CamelCaseJavascriptNames { get; set; } = true;
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for CefSharp (not served; Chromium is a renderer): shaped as CefSharp's public API, with the members this program uses.
+namespace CefSharp
+{
+    public class BrowserSettings
+    {
+        public CefState WebSecurity { get; set; }
+
+        public CefState LocalStorage { get; set; }
+    }
+}

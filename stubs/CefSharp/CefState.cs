@@ -1,0 +1,10 @@
+// Stand-in for CefSharp (not served; Chromium is a renderer): shaped as CefSharp's public API, with the members this program uses.
+namespace CefSharp
+{
+    public enum CefState
+    {
+        Default = 0,
+        Enabled,
+        Disabled
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for CefSharp (not served; Chromium is a renderer): shaped as CefSharp's public API, with the members this program uses.
+using System;
+
+namespace CefSharp
+{
+    public interface IBrowserProcessHandler : IDisposable
+    {
+        void OnContextInitialized();
+
+        void OnScheduleMessagePumpWork(long delay);
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for CefSharp (not served; Chromium is a renderer): shaped as CefSharp's public API, with the members this program uses.
+namespace CefSharp
+{
+    internal class Request : IRequest
+    {
+        public string Url { get; }
+
+        public Request(string url)
+        {
+            Url = url;
+        }
+    }
+}
