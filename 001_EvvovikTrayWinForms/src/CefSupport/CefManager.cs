@@ -1,6 +1,8 @@
 using System;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
@@ -21,7 +23,14 @@ namespace Evvovik.Tray.WinForms.CefSupport
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void InitializeChromiumEmbeddedFramework()
 		{
-			InitializeChromiumEmbeddedFramework(new ResourceHandlerSchemeFactory());
+			// App.config's WebRootDirectories ("host=folder;...") serves the pages from folders, reloaded on a change.
+			var webRootDirectories = ConfigurationManager.AppSettings["WebRootDirectories"];
+			InitializeChromiumEmbeddedFramework(string.IsNullOrWhiteSpace(webRootDirectories)
+				? new ResourceHandlerSchemeFactory()
+				: (ISchemeHandlerFactory)new DebugResourceSchemeHandlerFactory(webRootDirectories
+					.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+					.Select(pair => pair.Split(new[] { '=' }, 2))
+					.ToDictionary(pair => pair[0].Trim().ToLowerInvariant(), pair => pair[1].Trim())));
 		}
 
 		/// <summary>

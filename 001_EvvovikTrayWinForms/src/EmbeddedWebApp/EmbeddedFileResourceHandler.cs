@@ -75,10 +75,9 @@ namespace Evvovik.Tray.WinForms.EmbeddedWebApp {
             // It's possible that last segment is a directory so check and re-write path accordingly
             var extension = Path.GetExtension(resourceFilePath);
 
-            // Paths without an extension fall back to the bare "index.html". That path has no host
-            // prefix, so no lookup table key can match it.
+            // Paths without an extension are client-side routes and fall back to the host's index.html.
             if (!File.Exists(resourceFilePath) && string.IsNullOrEmpty(extension)) {
-                resourceFilePath = "index.html";
+                resourceFilePath = uri.Authority + "/index.html";
 
                 //now that the path has changed we need to get the new extension
                 extension = Path.GetExtension(resourceFilePath);
