@@ -20,7 +20,7 @@ namespace CefSharp.WinForms
     /// </summary>
     public class ChromiumWebBrowser : Control, IWebBrowser
     {
-        private readonly TextBox _view;
+        private readonly ListBox _view;
         private readonly TextBox _console;
         private readonly Dictionary<string, object> _boundObjects = new Dictionary<string, object>();
 
@@ -48,7 +48,7 @@ namespace CefSharp.WinForms
         {
             Address = address;
             MainFrame = new Frame(this);
-            _view = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false, Dock = DockStyle.Fill };
+            _view = new ListBox { HorizontalScrollbar = true, IntegralHeight = false, Dock = DockStyle.Fill };
             _console = new TextBox { Dock = DockStyle.Bottom };
             _view.KeyDown += OnKeyDown;
             _console.KeyDown += OnKeyDown;
@@ -154,16 +154,23 @@ namespace CefSharp.WinForms
         }
 
         /// <summary>
-        /// Appends a line to the text area, writes it to standard output and raises it as ConsoleMessage.
+        /// Appends a line to the text area (a list of lines), writes it to standard output and raises it as ConsoleMessage.
         /// </summary>
         internal void Show(string line)
         {
             Console.WriteLine(line);
             ConsoleMessage?.Invoke(this, new ConsoleMessageEventArgs(line, Address, 0));
             if (IsHandleCreated && InvokeRequired)
-                BeginInvoke(new Action(() => _view.AppendText(line + Environment.NewLine)));
+                BeginInvoke(new Action(() => Append(line)));
             else
-                _view.AppendText(line + Environment.NewLine);
+                Append(line);
+        }
+
+        private void Append(string text)
+        {
+            foreach (var line in text.Split('\n'))
+                _view.Items.Add(line.TrimEnd('\r'));
+            _view.TopIndex = _view.Items.Count - 1;
         }
 
         internal void FocusConsole()

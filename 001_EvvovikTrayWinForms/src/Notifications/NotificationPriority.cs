@@ -1,0 +1,10 @@
+namespace Evvovik.Tray.WinForms.Notifications
+{
+    public enum NotificationPriority
+    {
+        NoNotifications,
+        Normal,
+        Warning,
+        Error
+    }
+}
