@@ -54,7 +54,7 @@ namespace Evvovik.Tests
 
         private const string SelfSignedCertificate = "MIICBjCCAW+gAwIBAgIUQdMdcNhwLj2NIQhAR6tXmFLA0FkwDQYJKoZIhvcNAQELBQAwFDESMBAGA1UEAwwJbG9jYWxob3N0MCAXDTI2MTIxNDA2MDIyMVoYDzIxMjYxMTIwMDYwMjIxWjAUMRIwEAYDVQQDDAlsb2NhbGhvc3QwgZ8wDQYJKoZIhvcNAQEBBQADgY0AMIGJAoGBAMjgtVZm+Ne/GKWyaJVrZPkEhWsCajLIWuV9AkY0McvfZNNviiUbXPqos6YiDL7IRtY8wIgUlRqwrZH0D6Dy8tLOuBo4t0oe4kdiXzv6sy34RPzaBda9CQWSi0S5OxOFml9i44cajQpqLu4a9kiSRUrvR/ZaSkSYbk33dd/9rUmlAgMBAAGjUzBRMB0GA1UdDgQWBBSnKGi2A6s160q8RxSZ4zTube5aYjAfBgNVHSMEGDAWgBSnKGi2A6s160q8RxSZ4zTube5aYjAPBgNVHRMBAf8EBTADAQH/MA0GCSqGSIb3DQEBCwUAA4GBADtBJ9OvxbCaNaGceQlNiL/qkUSjQty4nMnzVGmIQLr0BLdwK/sNbOv4yTLRCRNRVe5kFpiPEoqA3PBvIfaEC1KZriVXE9AxFa78SzSB7axR6d7kWQxUdo930+l+iiEzYmCR9o36b4Soqzetv5N22bGqKMH3xH202Ek94cb1+DIC";
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
