@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Newtonsoft.Json;
@@ -23,6 +24,7 @@ namespace CefSharp.WinForms
         private readonly ListBox _view;
         private readonly TextBox _console;
         private readonly Dictionary<string, object> _boundObjects = new Dictionary<string, object>();
+        private readonly SynchronizationContext _uiContext;
 
         public string Address { get; private set; }
 
@@ -46,6 +48,8 @@ namespace CefSharp.WinForms
 
         public ChromiumWebBrowser(string address)
         {
+            // Control's constructor installs the Windows Forms context of the thread that creates it.
+            _uiContext = SynchronizationContext.Current;
             Address = address;
             MainFrame = new Frame(this);
             _view = new ListBox { HorizontalScrollbar = true, IntegralHeight = false, Dock = DockStyle.Fill };
@@ -154,20 +158,20 @@ namespace CefSharp.WinForms
         }
 
         /// <summary>
-        /// Appends a line to the text area (a list of lines), writes it to standard output and raises it as ConsoleMessage.
+        /// Appends a line to the text area (a list of lines) on the UI thread, writes it to standard output and raises it as ConsoleMessage.
         /// </summary>
         internal void Show(string line)
         {
             Console.WriteLine(line);
             ConsoleMessage?.Invoke(this, new ConsoleMessageEventArgs(line, Address, 0));
-            if (IsHandleCreated && InvokeRequired)
-                BeginInvoke(new Action(() => Append(line)));
-            else
-                Append(line);
+            _uiContext.Post(_ => Append(line), null);
         }
 
         private void Append(string text)
         {
+            if (IsDisposed)
+                return;
+
             foreach (var line in text.Split('\n'))
                 _view.Items.Add(line.TrimEnd('\r'));
             _view.TopIndex = _view.Items.Count - 1;
@@ -175,10 +179,7 @@ namespace CefSharp.WinForms
 
         internal void FocusConsole()
         {
-            if (IsHandleCreated && InvokeRequired)
-                BeginInvoke(new Action(() => _console.Focus()));
-            else
-                _console.Focus();
+            _uiContext.Post(_ => _console.Focus(), null);
         }
 
         private void OnKeyDown(object sender, KeyEventArgs e)
