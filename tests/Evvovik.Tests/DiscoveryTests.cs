@@ -109,6 +109,23 @@ namespace Evvovik.Tests
         }
 
         [Fact]
+        public async Task A_refresh_while_a_discovery_runs_answers_with_what_it_found()
+        {
+            var companion = new CompanionApplicationInterface(_discoverer);
+            var answer = _consumer.Answer;
+            var release = new ManualResetEventSlim();
+            _consumer.Answer = () => { release.Wait(); return answer(); };
+            var running = _discoverer.GetServicesAsync(CancellationToken.None);
+
+            var refresh = Task.Run(companion.RefreshServices);
+            await Task.Delay(500);
+            release.Set();
+
+            Assert.Equal(3, JObject.Parse(await refresh)["Services"].Count());
+            await running;
+        }
+
+        [Fact]
         public void Registrations_are_equal_by_name_and_fingerprint()
         {
             var comparer = new RegisteredServiceDtoEqualityComparer();

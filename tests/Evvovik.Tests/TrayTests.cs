@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using CefSharp;
 using CefSharp.WinForms;
 using Evvovik.Tray.WinForms.CefSupport;
+using Evvovik.Tray.WinForms.Discovery;
+using Evvovik.Tray.WinForms.EmbeddedWebApp;
 using Evvovik.Tray.WinForms.Forms;
 using Evvovik.Tray.WinForms.Notifications;
 using Evvovik.Tray.WinForms.Translations;
@@ -83,6 +86,40 @@ namespace Evvovik.Tests
         }
 
         [Fact]
+        public void Data_found_while_the_page_loads_reaches_the_page()
+        {
+            // The page's request waits until the data is handed over: the browser exists, its page does not yet.
+            var requested = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            Cef.Initialize(EmbeddedScheme(new HeldSchemeHandlerFactory(requested, release)), false, null);
+            using var form = new TrayAppForm(NullLogger<TrayAppForm>.Instance, new TranslationService(NullLogger<TranslationService>.Instance), _trayInterface);
+            var delivered = new ManualResetEventSlim();
+            form.OnBrowserConsoleMessage += (s, e) => { if (e.Message.Contains("updateData([]")) delivered.Set(); };
+            form.Show();
+            Assert.True(requested.Wait(5000));
+
+            form.UpdateData(new IServer[0], new IService[0]);
+            release.Set();
+
+            Assert.True(delivered.Wait(5000));
+        }
+
+        [Fact]
+        public void A_browser_window_hands_storage_to_the_host_again_after_a_reload()
+        {
+            Cef.Initialize(EmbeddedScheme(new ResourceHandlerSchemeFactory()), false, null);
+            using var form = new BrowserForm("embedded://trayapp/");
+            var remapped = new SemaphoreSlim(0);
+            form.OnBrowserConsoleMessage += (s, e) => { if (e.Message.Contains("Remapping storages to host")) remapped.Release(); };
+            form.Show();
+            Assert.True(remapped.Wait(5000));
+
+            form.Reload();
+
+            Assert.True(remapped.Wait(5000));
+        }
+
+        [Fact]
         public void Browser_storage_is_kept_by_the_host()
         {
             var local = HostApplicationInMemoryStorageInterface.LocalStorage;
@@ -110,13 +147,36 @@ namespace Evvovik.Tests
             Assert.True(handler.OnKeyEvent(browser, null, KeyType.RawKeyDown, (int)Keys.F12, 0, CefEventFlags.None, false));
         }
 
+        private static CefSettings EmbeddedScheme(ISchemeHandlerFactory factory)
+        {
+            var settings = new CefSettings();
+            settings.RegisterScheme(new CefCustomScheme { SchemeName = "embedded", SchemeHandlerFactory = factory });
+            return settings;
+        }
+
         public void Dispose()
         {
+            Cef.Shutdown();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _previousConfigHome);
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = null;
             CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
             if (Directory.Exists(_configHome))
                 Directory.Delete(_configHome, true);
+        }
+    
+        private class HeldSchemeHandlerFactory : ISchemeHandlerFactory
+        {
+            private readonly ManualResetEventSlim _requested;
+            private readonly ManualResetEventSlim _release;
+
+            public HeldSchemeHandlerFactory(ManualResetEventSlim requested, ManualResetEventSlim release) => (_requested, _release) = (requested, release);
+
+            public IResourceHandler Create(IBrowser browser, IFrame frame, string schemeName, IRequest request)
+            {
+                _requested.Set();
+                _release.Wait();
+                return new EmbeddedFileResourceHandler();
+            }
         }
     }
 }

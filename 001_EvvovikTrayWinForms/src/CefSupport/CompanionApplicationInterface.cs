@@ -65,6 +65,11 @@ namespace Evvovik.Tray.WinForms.CefSupport
 				var result = _discoverer.GetServicesAsync(cts.Token).GetAwaiter().GetResult();
 				return JsonConvert.SerializeObject(CompanionAppServices.MakeFromServices(result.Services));
 			}
+			catch (OperationCanceledException) when (cts.IsCancellationRequested)
+			{
+				// A discovery that was already running finished first; its services are the current ones.
+				return GetServices();
+			}
 			finally
 			{
 				_discoverer.DataUpdated -= HandleDataUpdated;

@@ -38,12 +38,11 @@ namespace Evvovik.Tray.WinForms.Forms
             });
         }
 
-        /// Overrides localStorage and sessionStorage with the storage interfaces provided by the host application, so that they are persisted by the host.
+        /// Overrides localStorage and sessionStorage with the storage interfaces provided by the host application, so that they are persisted by the host; on every load of the main frame.
         private void Browser_FrameLoadEnd(object sender, FrameLoadEndEventArgs e)
         {
             if (!Browser.IsBrowserInitialized) { return; }
             if (!e.Frame.IsMain) { return; }
-            Browser.FrameLoadEnd -= Browser_FrameLoadEnd;
             e.Frame.ExecuteJavaScriptAsync(@"
                 (function() {
                     console.log('From JS: Remapping storages to host');

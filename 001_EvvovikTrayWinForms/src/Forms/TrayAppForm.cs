@@ -114,14 +114,14 @@ namespace Evvovik.Tray.WinForms.Forms {
                 this.NotifyBrowser(sortedServers, sortedServices);
             } else {
                 _logger.LogDebug("Browser is not yet ready, notifying it later");
-                // The handler removes itself after its first run, so a late update is delivered
-                // once; each call made before readiness adds its own handler.
-                EventHandler<IsBrowserInitializedChangedEventArgs> evt = null;
+                // The page takes scripts once it has loaded; the handler removes itself after its first
+                // run, so a late update is delivered once; each call made before readiness adds its own handler.
+                EventHandler<FrameLoadEndEventArgs> evt = null;
                 evt = (s, e) => {
                     this.NotifyBrowser(sortedServers, sortedServices);
-                    this.Browser.IsBrowserInitializedChanged -= evt;
+                    this.Browser.FrameLoadEnd -= evt;
                 };
-                this.Browser.IsBrowserInitializedChanged += evt;
+                this.Browser.FrameLoadEnd += evt;
             }
         }
 
