@@ -52,14 +52,16 @@ namespace Evvovik.Tray.WinForms.CerecConnectCenter
 
 		private bool SendStartedMessage()
 		{
+			ChannelFactory<IConnectCenterNotificationController>? factory = null;
 			try
 			{
 				Uri endpointUri = new Uri("net.pipe://localhost/EvvovikConnectCenterAutoUpdateEventManager");
-				ChannelFactory<IConnectCenterNotificationController> factory =
+				factory =
 					new ChannelFactory<IConnectCenterNotificationController>(new NetNamedPipeBinding(),
 						new EndpointAddress(endpointUri));
 				IConnectCenterNotificationController proxy = factory.CreateChannel();
 				proxy.NovaApplicationStarted("HubControlCenter", Application.ProductVersion, AppDomain.CurrentDomain.BaseDirectory, _translationService.Culture.Name, "{}");
+				factory.Close();
 			}
 			catch (EndpointNotFoundException)
 			{
@@ -69,6 +71,11 @@ namespace Evvovik.Tray.WinForms.CerecConnectCenter
 			{
 				_logger.LogError(new EventId(1), ex, "Error while sending update search notification.");
 				return false;
+			}
+			finally
+			{
+				// A closed factory is left as it is; one that failed is aborted with its channel.
+				factory?.Abort();
 			}
 			return true;
 		}

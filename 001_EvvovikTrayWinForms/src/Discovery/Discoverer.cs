@@ -99,17 +99,16 @@ namespace Evvovik.Tray.WinForms.Discovery
 		///   Execute a discovery to get the current list of available Evvovik services.
 		/// </summary>
 		/// <param name="token"></param>
-		public Task DiscoverServicesAsync(CancellationToken token)
+		public async Task DiscoverServicesAsync(CancellationToken token)
 		{
 			try
 			{
-				return DiscoverAsync(token);
+				await DiscoverAsync(token).ConfigureAwait(false);
 			}
 			catch (ObjectDisposedException ode)
 			{
 				// Multicast client can throw an ObjectDisposedException in v2.0.1
 				_logger.LogDebug(ode, "Multicast client can throw an ObjectDisposedException in v2.0.1");
-				return Task.CompletedTask;
 			}
 		}
 

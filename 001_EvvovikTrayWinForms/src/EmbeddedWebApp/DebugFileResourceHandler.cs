@@ -29,9 +29,10 @@ namespace Evvovik.Tray.WinForms.EmbeddedWebApp {
             // It's possible that last segment is a directory so check and re-write path accordingly
             var extension = Path.GetExtension(resourceFilePath);
 
-            // A path with no extension that is not an existing file is treated as a client-side
-            // route and answered with index.html.
-            if (!File.Exists(resourceFilePath) && string.IsNullOrEmpty(extension)) {
+            // A path with no extension that is not an existing file in the host's folder is treated
+            // as a client-side route and answered with index.html.
+            if (!(_hostWebRootDirectories.TryGetValue(authority, out var webRoot) && File.Exists(Path.Combine(webRoot, resourceFilePath.Trim('/'))))
+                && string.IsNullOrEmpty(extension)) {
                 resourceFilePath = "index.html";
 
                 //now that the path has changed we need to get the new extension
@@ -51,7 +52,13 @@ namespace Evvovik.Tray.WinForms.EmbeddedWebApp {
                     // callback.Continue is called.
                     Task.Run(() => {
                         using (callback) {
-                            _stream = File.OpenRead(file);
+                            try {
+                                _stream = File.OpenRead(file);
+                            } catch (IOException) {
+                                // e.g. locked by an editor while it saves: the request is cancelled, not left waiting.
+                                callback.Cancel();
+                                return;
+                            }
                             _length = _stream == null ? 0 : _stream.Length;
                             _mimeType = ResourceHandler.GetMimeType(extension);
 

@@ -13,6 +13,7 @@ namespace Evvovik.Tray.WinForms.EmbeddedWebApp {
     /// </summary>
     public class DebugResourceSchemeHandlerFactory : ISchemeHandlerFactory {
         private readonly IReadOnlyDictionary<string, string> _hostWebRootDirectories;
+        private readonly object _throttleLock = new object();
         private Task _throttle;
 
         public event Action LoadedRessourceInvalidated;
@@ -28,7 +29,7 @@ namespace Evvovik.Tray.WinForms.EmbeddedWebApp {
                     IncludeSubdirectories = true,
                     EnableRaisingEvents = true,
                     Filter = "*.*",
-                    NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.Size
+                    NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.Size | NotifyFilters.FileName
                 };
                 fileWatcher.Changed += (sender, args) => { LoadedRessourceInvalidated?.Invoke(); };
                 fileWatcher.Renamed += (sender, args) => { LoadedRessourceInvalidated?.Invoke(); };
@@ -39,12 +40,15 @@ namespace Evvovik.Tray.WinForms.EmbeddedWebApp {
             LoadedRessourceInvalidated += async () => {
                 // Throttles bursts of file events: the first event starts a 500 ms delay and later
                 // events are dropped until it ends, so there is one reload per burst.
-                if (_throttle != null && !_throttle.IsCompleted) {
-                    return;
-                }
+                Task throttle;
+                lock (_throttleLock) {
+                    if (_throttle != null && !_throttle.IsCompleted) {
+                        return;
+                    }
 
-                _throttle = Task.Delay(500);
-                await _throttle;
+                    _throttle = throttle = Task.Delay(500);
+                }
+                await throttle;
 
                 foreach (Form form in Application.OpenForms) {
                     if (form is ChromiumFormBase chromiumForm) {

@@ -137,7 +137,11 @@ namespace Evvovik.Tray.WinForms.EmbeddedWebApp {
             GC.SuppressFinalize(this);
         }
 
-        protected virtual void Dispose(bool disposing) {}
+        protected virtual void Dispose(bool disposing) {
+            if (disposing) {
+                _stream?.Close();
+            }
+        }
 
         ~EmbeddedFileResourceHandler() {
             Dispose(false);

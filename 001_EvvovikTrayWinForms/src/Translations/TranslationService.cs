@@ -132,7 +132,7 @@ namespace Evvovik.Tray.WinForms.Translations
             }
             catch (Exception e)
             {
-                throw new InvalidOperationException($"Cannot change culture to '${culture}'. See inner exception for details.", e);
+                throw new InvalidOperationException($"Cannot change culture to '{culture}'. See inner exception for details.", e);
             }
         }
 
