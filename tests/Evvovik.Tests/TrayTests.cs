@@ -163,7 +163,7 @@ namespace Evvovik.Tests
             if (Directory.Exists(_configHome))
                 Directory.Delete(_configHome, true);
         }
-    
+
         private class HeldSchemeHandlerFactory : ISchemeHandlerFactory
         {
             private readonly ManualResetEventSlim _requested;
