@@ -60,7 +60,7 @@ namespace Evvovik.Tray.WinForms.CefSupport
 			// register virtual "embedded://..." file protocol
 			cefSettings.RegisterScheme(new CefCustomScheme
 			{
-				SchemeName = "embedded",
+				SchemeName = ResourceHandlerSchemeFactory.SCHEME_NAME,
 				SchemeHandlerFactory = schemeHandlerFactory
 			});
 

@@ -130,9 +130,9 @@ namespace Evvovik.Tray.WinForms.Discovery
 				var servers = await serversTask;
 				var services = await servicesTask;
 
-				var dataUpdateArgs = new DiscoveredServices(servers, services);
-				OnServicesDiscovered(dataUpdateArgs);
-				return dataUpdateArgs;
+				var discoveredServices = new DiscoveredServices(servers, services);
+				OnServicesDiscovered(discoveredServices);
+				return discoveredServices;
 			}
 			finally
 			{
@@ -169,7 +169,7 @@ namespace Evvovik.Tray.WinForms.Discovery
 		{
 			_logger.LogDebug($"{nameof(Discoverer)}.{nameof(ValidateServices)} called");
 
-			var services2 = await Task.WhenAll(services
+			var validatedServices = await Task.WhenAll(services
 					.Select<RegisteredServiceDto, Task<IService>>(async service =>
 					{
 						if (!service.Running)
@@ -193,7 +193,7 @@ namespace Evvovik.Tray.WinForms.Discovery
 					)
 				.ConfigureAwait(false);
 
-			return services2
+			return validatedServices
 				.Where(s => s != null && !_configurationService.ServicesToHide.Contains(s.Name))
 				.ToList();
 		}
@@ -257,7 +257,7 @@ namespace Evvovik.Tray.WinForms.Discovery
 			{
 				var token = cts.Token;
 				addresses
-					.Where(a => System.Net.IPAddress.Parse(a.IpAddress).AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+					.Where(a => IPAddress.Parse(a.IpAddress).AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
 					.Select(a =>
 					{
 						return Observable.FromAsync(_ => IsServiceAddressReachableAsync(a.ApiLink, serviceName, fingerprint, token))

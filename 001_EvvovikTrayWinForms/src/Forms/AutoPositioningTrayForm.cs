@@ -66,7 +66,6 @@ namespace Evvovik.Tray.WinForms.Forms
         {
             if (WinApi.TryGetTrayIconBounds(_notifyIcon, out var trayIconBounds))
             {
-                var formArea = Screen.PrimaryScreen.WorkingArea;
                 return new Point(trayIconBounds.Left + trayIconBounds.Width / 2, trayIconBounds.Top + trayIconBounds.Height / 2);
             }
             else

@@ -61,7 +61,7 @@ namespace Evvovik.Tray.WinForms.Forms {
             // context; otherwise the call is silently skipped.
             if (this.Browser.IsBrowserInitialized && this.Browser.CanExecuteJavascriptInMainFrame) {
                 this.Browser
-                        .ExecuteScriptAsync($"if (window.clientInterface) {{ window.clientInterface.navigateToOverview(); }}");
+                        .ExecuteScriptAsync("if (window.clientInterface) { window.clientInterface.navigateToOverview(); }");
             }
         }
 

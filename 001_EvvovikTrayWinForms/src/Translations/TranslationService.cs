@@ -42,7 +42,7 @@ namespace Evvovik.Tray.WinForms.Translations
 
             foreach (var resource in Assembly.GetExecutingAssembly().GetManifestResourceNames().Where(rn => rn.StartsWith("Evvovik.Tray.WinForms.Resources.i18n") && rn.EndsWith("translations.json")))
             {
-                var cultureName = this.ExctractCultureFromFileName(resource)
+                var cultureName = this.ExtractCultureFromFileName(resource)
                     .Replace("_", "-");
                 dictionary.Add(cultureName, LoadTranslationsFromResource(resource));
             }
@@ -64,7 +64,7 @@ namespace Evvovik.Tray.WinForms.Translations
 
 
 
-        private string ExctractCultureFromFileName(string resourceName)
+        private string ExtractCultureFromFileName(string resourceName)
         {
             var fileNameParts = resourceName.Split('.');
             return fileNameParts[fileNameParts.Length - 3];
